@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Newtonsoft.Json;
-using MonoDroidApp;
 
 namespace ROMHelper {
 

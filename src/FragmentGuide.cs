@@ -15,7 +15,6 @@ using Square.Picasso;
 using Object = Java.Lang.Object;
 using Uri = Android.Net.Uri;
 
-using MonoDroidApp;
 
 namespace ROMHelper {
 
