@@ -94,9 +94,15 @@ namespace ROMHelper
         }
         private void IvPayPal_Click(object sender, EventArgs e)
         {
+            Android.Net.Uri uri = Android.Net.Uri.Parse("https://www.paypal.me/SampleApp");
+            Intent intent = new Intent(Intent.ActionView, uri);
+            StartActivity(intent);
         }
         private void IvPatreon_Click(object sender, EventArgs e)
         {
+            Android.Net.Uri uri = Android.Net.Uri.Parse("https://www.patreon.com/sampleapp");
+            Intent intent = new Intent(Intent.ActionView, uri);
+            StartActivity(intent);
         }
     }
 }

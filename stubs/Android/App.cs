@@ -535,7 +535,7 @@ namespace Android.App
                 return;
             }
             Application.Dialogs.Add(this);
-            Application.Print("dialog: " + (mTitle ?? mMessage ?? "(custom view)"));
+            Application.Print("dialog: " + (mTitle ?? mMessage ?? "(custom view)").Replace("\n", "\\n"));
             if (mView != null)
             {
                 Spinner.FirstShown(mView);

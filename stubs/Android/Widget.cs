@@ -106,8 +106,11 @@ namespace Android.Widget
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
 
+        internal int mVersion;
+
         public void NotifyDataSetChanged()
         {
+            mVersion++;
         }
     }
 
@@ -193,11 +196,31 @@ namespace Android.Widget
         {
         }
 
+        BaseAdapter mRowsAdapter;
+        int mRowsVersion;
+        readonly List<View> mRows = new List<View>();
+
         public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        /// <summary>The row's view, kept until the adapter changes or reports new data.</summary>
+        internal View RowView(int position)
+        {
+            if (mRowsAdapter != Adapter || mRowsVersion != Adapter.mVersion)
+            {
+                mRows.Clear();
+                mRowsAdapter = Adapter;
+                mRowsVersion = Adapter.mVersion;
+            }
+            while (mRows.Count <= position)
+            {
+                mRows.Add(null);
+            }
+            return mRows[position] ?? (mRows[position] = Adapter.GetView(position, null, this));
+        }
 
         internal void PerformItemClick(int position)
         {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, Adapter.GetView(position, null, this), position, Adapter.GetItemId(position)));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(this, RowView(position), position, Adapter.GetItemId(position)));
         }
     }
 

@@ -294,7 +294,7 @@ namespace AndroidHost
                     sb.AppendLine(indent + name + ": " + count + " row(s)" + state);
                     for (int i = 0; i < count; i++)
                     {
-                        sb.AppendLine(indent + "  [" + i + "] " + string.Join(" | ", Texts(list.Adapter.GetView(i, null, list))));
+                        sb.AppendLine(indent + "  [" + i + "] " + string.Join(" | ", Texts(list.RowView(i))));
                     }
                     return;
                 case Spinner spinner:

@@ -11,7 +11,7 @@ namespace Server
     {
         /// <summary>
         /// Items whose name contains the text (or equals it, with exact), each region with its latest
-        /// point and its week, month and, for range=all, all history.
+        /// point and its week, month and, for range=all, all history. No match is not found.
         /// </summary>
         public static string Search(string file, string item, bool exact, string range)
         {
@@ -31,6 +31,10 @@ namespace Server
                         ["global"] = Region(entry["global"] as JsonArray, range),
                     });
                 }
+            }
+            if (answer.Count == 0)
+            {
+                throw new FileNotFoundException(item);
             }
             return answer.ToJsonString();
         }
