@@ -51,11 +51,29 @@ namespace ROMHelper.Tests
             Read();
         }
 
+        /// <summary>A started app whose start message was already read, with its first downloads done.</summary>
+        public static Phone Ready(Action<string> seed = null)
+        {
+            var phone = new Phone(dir =>
+            {
+                Prefs(dir, "AppMessage", "{\"msg_welcome_1\": 1}");
+                seed?.Invoke(dir);
+            });
+            phone.Do("wait");
+            return phone;
+        }
+
         /// <summary>Writes a preferences file of the app before it starts.</summary>
         public static void Prefs(string dataDir, string name, string json)
         {
             Directory.CreateDirectory(Path.Combine(dataDir, "shared_prefs"));
             File.WriteAllText(Path.Combine(dataDir, "shared_prefs", name + ".json"), json);
+        }
+
+        public string PrefsFile(string name)
+        {
+            var file = Path.Combine(DataDir, "shared_prefs", name + ".json");
+            return File.Exists(file) ? File.ReadAllText(file) : "";
         }
 
         public bool Exited
