@@ -161,7 +161,21 @@ namespace Android.Widget
         {
         }
 
-        public BaseAdapter Adapter { get; set; }
+        BaseAdapter mAdapter;
+
+        public BaseAdapter Adapter
+        {
+            get { return mAdapter; }
+            set
+            {
+                mAdapter = value;
+                OnAdapterSet();
+            }
+        }
+
+        internal virtual void OnAdapterSet()
+        {
+        }
 
         public class ItemClickEventArgs : EventArgs
         {
@@ -201,6 +215,19 @@ namespace Android.Widget
         readonly List<View> mRows = new List<View>();
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        /// <summary>As on the next layout pass, the rows are built soon after the adapter is set.</summary>
+        internal override void OnAdapterSet()
+        {
+            var adapter = Adapter;
+            Application.MainLooper.Enqueue(() =>
+            {
+                for (int i = 0; Adapter == adapter && adapter != null && i < adapter.Count; i++)
+                {
+                    RowView(i);
+                }
+            });
+        }
 
         /// <summary>The row's view, kept until the adapter changes or reports new data.</summary>
         internal View RowView(int position)
