@@ -508,11 +508,8 @@ namespace Android.App
         }
     }
 
-    public class ProgressDialog : AlertDialog
+    public class ProgressDialog : Java.Lang.Object
     {
-        public ProgressDialog(Context context) : base(context)
-        {
-        }
     }
 
     /// <summary>Shows on top of the page; a pressed button runs its handler and dismisses the dialog.</summary>
@@ -524,7 +521,7 @@ namespace Android.App
         internal List<(string text, EventHandler<DialogClickEventArgs> handler, int which)> mButtons =
             new List<(string, EventHandler<DialogClickEventArgs>, int)>();
 
-        protected AlertDialog(Context context)
+        AlertDialog()
         {
         }
 
@@ -565,7 +562,7 @@ namespace Android.App
 
             public Builder(Context context)
             {
-                mDialog = new AlertDialog(context);
+                mDialog = new AlertDialog();
             }
 
             public Builder SetTitle(string title)
@@ -631,13 +628,11 @@ namespace Android.App
     public enum NotificationDefaults
     {
         Sound = 1,
-        Vibrate = 2,
         Lights = 4
     }
 
     public enum NotificationImportance
     {
-        Default = 3,
         High = 4
     }
 
@@ -799,8 +794,7 @@ namespace Android.App
 
     public enum AlarmType
     {
-        RtcWakeup = 0,
-        Rtc = 1
+        RtcWakeup = 0
     }
 
     /// <summary>Alarms keyed by their PendingIntent's component and request code; the device delivers them when due.</summary>

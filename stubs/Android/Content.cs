@@ -14,14 +14,13 @@ namespace Android.Content
         public const string InputMethodService = "input_method";
         public const string NotificationService = "notification";
         public const string AlarmService = "alarm";
-        public const string ConnectivityService = "connectivity";
 
         static readonly Dictionary<string, Java.Lang.Object> mServices = new Dictionary<string, Java.Lang.Object>
         {
             { InputMethodService, new Android.Views.InputMethods.InputMethodManager() },
             { NotificationService, new NotificationManager() },
             { AlarmService, new AlarmManager() },
-            { ConnectivityService, new Android.Net.ConnectivityManager() },
+            { "connectivity", new Android.Net.ConnectivityManager() },
         };
 
         public Context ApplicationContext

@@ -54,7 +54,6 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        O = 26,
         P = 28
     }
 
@@ -133,9 +132,7 @@ namespace Android.Webkit
     {
         public enum ZoomDensity
         {
-            Far,
-            Medium,
-            Close
+            Far
         }
 
         public ZoomDensity DefaultZoom { get; set; }

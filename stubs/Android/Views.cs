@@ -17,12 +17,9 @@ namespace Android.Views
         Gone = 8
     }
 
-    [Flags]
     public enum GravityFlags
     {
-        Left = 3,
-        Right = 5,
-        Start = 8388611
+        Left = 3
     }
 
     public class View : Java.Lang.Object

@@ -179,18 +179,12 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemClickEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class ItemSelectedEventArgs : EventArgs
@@ -247,7 +241,7 @@ namespace Android.Widget
 
         internal void PerformItemClick(int position)
         {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, RowView(position), position, Adapter.GetItemId(position)));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(position));
         }
     }
 
