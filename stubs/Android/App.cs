@@ -120,18 +120,6 @@ namespace Android.App
             Enqueue(() => d(state));
         }
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Thread.CurrentThread == Thread)
-            {
-                d(state);
-                return;
-            }
-            var done = new ManualResetEventSlim();
-            Enqueue(() => { try { d(state); } finally { done.Set(); } });
-            done.Wait();
-        }
-
         public override void OperationStarted()
         {
             Interlocked.Increment(ref mPending);

@@ -1,4 +1,5 @@
-// Stand-in for Java.Lang of Mono.Android: the base class of every Java-side object.
+// Stand-in for Java.Lang and Android.Runtime of Mono.Android: the base class of every Java-side
+// object, and the resource id hook that the app's Resource class calls.
 using System;
 
 namespace Java.Lang

@@ -88,9 +88,11 @@ namespace ROMHelper.Tests
         [Fact]
         public void DueAlarmPostsTheNotificationThatOpensTheApp()
         {
-            using var phone = Phone.Ready(Timers(("21", "Boss", "Ch 2", DateTime.Now.AddSeconds(3))));
-            phone.Do("item drawerlistLeft 3");
-            Thread.Sleep(4000);
+            var due = DateTime.Now.AddSeconds(8);
+            using var phone = Phone.Ready(Timers(("21", "Boss", "Ch 2", due)));
+            Assert.Contains("alarm 21 AlarmReceiver", phone.Do("item drawerlistLeft 3", "alarms"));
+            Assert.DoesNotContain("notification 21", phone.Do("notifications"));
+            Thread.Sleep(due.AddSeconds(1) - DateTime.Now);
             Assert.Contains("notification 21: ROM Helper Notification - Boss", phone.Do("notifications"));
             Assert.Contains("activity: MainActivity brought to front", phone.Do("notification 21"));
             Assert.Contains("0 notification(s)", phone.Do("notifications"));
