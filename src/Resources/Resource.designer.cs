@@ -424,13 +424,10 @@ namespace ROMHelper
 			public const int admob_rewarded_unit_id = 2131230721;
 			
 			// aapt resource value: 0x7F080002
-			public const int app_name = 2131230722;
+			public const int closeDrawer = 2131230722;
 			
 			// aapt resource value: 0x7F080003
-			public const int closeDrawer = 2131230723;
-			
-			// aapt resource value: 0x7F080004
-			public const int openDrawer = 2131230724;
+			public const int openDrawer = 2131230723;
 			
 			private String()
 			{
