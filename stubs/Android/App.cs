@@ -201,7 +201,7 @@ namespace Android.App
         internal FragmentManager mFragments;
         internal MenuInflater mMenuInflater;
         internal List<IMenuItem> mMenu = new List<IMenuItem>();
-        internal bool mResumed, mFinished;
+        internal bool mResumed;
         internal static View mFocus;
 
         public Activity()
@@ -273,11 +273,6 @@ namespace Android.App
 
         public void Finish()
         {
-            if (mFinished)
-            {
-                return;
-            }
-            mFinished = true;
             Application.Print("app: " + GetType().Name + " finished");
             Environment.Exit(0);
         }
@@ -319,15 +314,6 @@ namespace Android.App
             Application.Dialogs.Clear();
         }
 
-        internal bool SelectItem(IMenuItem item)
-        {
-            return OnOptionsItemSelected(item);
-        }
-
-        internal void Back()
-        {
-            OnBackPressed();
-        }
     }
 
     public class Fragment : Java.Lang.Object
@@ -635,6 +621,11 @@ namespace Android.App
         internal PendingIntent mContentIntent;
         internal bool mAutoCancel;
 
+        internal string Line(int id)
+        {
+            return "notification " + id + ": " + mTitle + " - " + mText?.Replace("\n", "\\n");
+        }
+
         public class Builder : Java.Lang.Object
         {
             readonly Notification mNotification = new Notification();
@@ -718,7 +709,7 @@ namespace Android.App
         public void Notify(int id, Notification notification)
         {
             Shade[id] = notification;
-            Application.Print("notification " + id + ": " + notification.mTitle + " - " + notification.mText?.Replace("\n", "\\n"));
+            Application.Print(notification.Line(id));
         }
 
         public void CreateNotificationChannel(NotificationChannel channel)

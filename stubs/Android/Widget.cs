@@ -264,11 +264,6 @@ namespace Android.Widget
 
         public void SetSelection(int position)
         {
-            Select(position);
-        }
-
-        internal void Select(int position)
-        {
             bool changed = position != mPosition;
             mPosition = position;
             if (changed && mShown)

@@ -105,7 +105,7 @@ namespace AndroidHost
                         break;
                     case "select":
                         var spinner = Find<Spinner>(arg);
-                        spinner.Select(Index(rest, spinner.Adapter?.Count ?? 0));
+                        spinner.SetSelection(Index(rest, spinner.Adapter?.Count ?? 0));
                         break;
                     case "button":
                         var dialog = Application.Dialogs.LastOrDefault() ?? throw new CommandException("no dialog is shown");
@@ -120,13 +120,13 @@ namespace AndroidHost
                         IMenuItem item = arg == "home"
                             ? new Android.Views.MenuItem { ItemId = Android.Resource.Id.Home }
                             : activity.mMenu.FirstOrDefault(m => Application.ResourceName("Id", m.ItemId) == arg) ?? throw new CommandException("no menu item " + arg);
-                        activity.SelectItem(item);
+                        activity.OnOptionsItemSelected(item);
                         break;
                     case "back":
                         var top = Application.Dialogs.LastOrDefault();
                         if (top == null)
                         {
-                            Application.CurrentActivity.Back();
+                            Application.CurrentActivity.OnBackPressed();
                         }
                         else if (top.mCancelable)
                         {
@@ -143,7 +143,7 @@ namespace AndroidHost
                     case "notifications":
                         foreach (var n in NotificationManager.Shade)
                         {
-                            Print("notification " + n.Key + ": " + n.Value.mTitle + " - " + n.Value.mText?.Replace("\n", "\\n"));
+                            Print(n.Value.Line(n.Key));
                         }
                         Print(NotificationManager.Shade.Count + " notification(s)");
                         break;

@@ -157,13 +157,7 @@ namespace Server
             {
                 body = Route(host, pathAndQuery, ref type);
             }
-            catch (FileNotFoundException)
-            {
-                status = 404;
-                type = "text/plain";
-                body = Encoding.UTF8.GetBytes("Not Found");
-            }
-            catch (DirectoryNotFoundException)
+            catch (IOException e) when (e is FileNotFoundException || e is DirectoryNotFoundException)
             {
                 status = 404;
                 type = "text/plain";

@@ -50,8 +50,8 @@ namespace ROMHelper.Tests
         {
             using var server = new TestServer(data => File.WriteAllText(Path.Combine(data, "sheets", "YOUR_UPDATE_SHEET_ID", "UpdateSheet.csv"),
                 "version_number,force_update,update_feature\n2," + forceUpdate + ",Faster charts\n"));
-            using var phone = new Phone(dir => Phone.Prefs(dir, "AppMessage", "{\"msg_welcome_1\": 1}"), server);
-            var screen = phone.Do("wait", "screen").Replace("\r", "");
+            using var phone = Phone.Ready(server: server);
+            var screen = phone.Do("screen").Replace("\r", "");
             Assert.Contains("title: Update", screen);
             Assert.Contains("Faster charts", screen);
             Assert.Contains(buttons, screen + "\n");

@@ -39,9 +39,9 @@ namespace ROMHelper.Tests
         public void EmptySheetShowsWhoopsAndOfflineLoadsNothing()
         {
             using (var server = new TestServer(data => File.WriteAllText(Path.Combine(data, "sheets", "YOUR_NEWS_SHEET_ID", "News_SEA.csv"), "news_date,news_title,news_link\n")))
-            using (var phone = new Phone(dir => Phone.Prefs(dir, "AppMessage", "{\"msg_welcome_1\": 1}"), server))
+            using (var phone = Phone.Ready(server: server))
             {
-                Assert.Contains("title: Whoops!", phone.Do("wait", "screen"));
+                Assert.Contains("title: Whoops!", phone.Do("screen"));
             }
             using (var phone = Phone.Ready())
             {

@@ -52,13 +52,13 @@ namespace ROMHelper.Tests
         }
 
         /// <summary>A started app whose start message was already read, with its first downloads done.</summary>
-        public static Phone Ready(Action<string> seed = null)
+        public static Phone Ready(Action<string> seed = null, TestServer server = null)
         {
             var phone = new Phone(dir =>
             {
                 Prefs(dir, "AppMessage", "{\"msg_welcome_1\": 1}");
                 seed?.Invoke(dir);
-            });
+            }, server);
             phone.Do("wait");
             return phone;
         }
