@@ -94,13 +94,13 @@ namespace ROMHelper
 
             string globalstatus = globalChange > 0 ? "+" + globalChange.ToString("N2") + "%" : globalChange.ToString("N2") + "%";
 
-            // A DateTime missing from the JSON stays at DateTime.MinValue, which formats with this
-            // date, so the row shows "(Not Found)" for it.
-            if (seaTime.Contains("01 Jan 0001")) {
+            // A DateTime missing from the JSON stays at DateTime.MinValue, so the row shows
+            // "(Not Found)" for it.
+            if (mItems[position].EXCHANGE_SEA_LATEST_TIME == DateTime.MinValue) {
                 seaTime = "(Not Found)";
             }
 
-            if (globalTime.Contains("01 Jan 0001")) {
+            if (mItems[position].EXCHANGE_GLOBAL_LATEST_TIME == DateTime.MinValue) {
                 globalTime = "(Not Found)";
             }
 

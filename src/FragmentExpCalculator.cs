@@ -156,8 +156,8 @@ namespace ROMHelper {
                 }
 
 
-                // int.Parse throws on text that is not a number. The empty catch at the end turns
-                // that into a silent no-op.
+                // int.Parse throws on text that is not a number. The catch at the end then asks
+                // for valid levels.
                 int baseLevelNow = int.Parse(etBaseLevel.Text);
                 int baseLevelTarget = int.Parse(etBaseLevelTarget.Text);
 
@@ -178,7 +178,7 @@ namespace ROMHelper {
 
                 // Base rows are those with exp_type 0, and the last such row is taken as the base
                 // level cap. If the table has no type 0 row, LastIndexOf returns -1 and indexing
-                // throws; the empty catch below swallows that, so nothing is shown.
+                // throws; the catch below then shows a message.
                 int maxBaseLevel = expLevelList[expTypeList.LastIndexOf(0)];
 
                 // Spinner position 0 maps to exp_type 1, so the job type is always position + 1.
@@ -221,17 +221,16 @@ namespace ROMHelper {
                     }
                 }
 
-                // The division is long integer division and truncates before the cast. For
-                // example, 1,234,567 / 500000 gives 2, not 2.47.
-                decimal potionCountBaseExp = (decimal)(baseExpResult / 500000);
-                decimal potionCountJobExp = (decimal)(jobExpResult / 50000);
+                // Decimal division keeps the remainder. For example, 1,234,567 / 500000 gives
+                // 2.47.
+                decimal potionCountBaseExp = (decimal)baseExpResult / 500000;
+                decimal potionCountJobExp = (decimal)jobExpResult / 50000;
 
                 MyHelperClass.interstitialAdIncrement(FragmentManager);
 
-                // Adding 1 before Ceiling makes up for the truncated remainder. For example,
-                // 1,234,567 base exp shows about 3 potions. An exact multiple, such as 1,000,000,
-                // still shows one extra (3).
-                string finalResult = "Base Exp Needed:\n" + MyHelperClass.moneyFormatorLong(baseExpResult) + "\n(About " + (Math.Ceiling(potionCountBaseExp + 1)) + " Base EXP (L) potion)\n\nJob Exp Needed:\n" + MyHelperClass.moneyFormatorLong(jobExpResult) + "\n(About " + (Math.Ceiling(potionCountJobExp + 1)) + " Job EXP (L) potion)";
+                // Ceiling rounds up to whole potions. For example, 1,234,567 base exp shows about
+                // 3 potions, and an exact multiple, such as 1,000,000, shows 2.
+                string finalResult = "Base Exp Needed:\n" + MyHelperClass.moneyFormatorLong(baseExpResult) + "\n(About " + (Math.Ceiling(potionCountBaseExp)) + " Base EXP (L) potion)\n\nJob Exp Needed:\n" + MyHelperClass.moneyFormatorLong(jobExpResult) + "\n(About " + (Math.Ceiling(potionCountJobExp)) + " Job EXP (L) potion)";
 
 
                 MyHelperClass.closeAllKeyboard(Activity);
@@ -240,7 +239,7 @@ namespace ROMHelper {
 
 
             } catch (Exception) {
-
+                MyHelperClass.msgBoxShort("Please enter valid levels");
             }
 
         }

@@ -88,8 +88,8 @@ namespace ROMHelper {
             try {
 
 
-                // A failed download makes e.Result throw. The empty catch leaves the progress bar
-                // visible and the list empty.
+                // A failed download makes e.Result throw. The catch hides the progress bar and
+                // asks the user to try again.
                 string jsonStr = Encoding.UTF8.GetString(e.Result);
 
                 sheetToJSONClass SheetJSON = JsonConvert.DeserializeObject<sheetToJSONClass>(jsonStr);
@@ -109,7 +109,8 @@ namespace ROMHelper {
                 pbAPI.Visibility = ViewStates.Gone;
 
             } catch (Exception) {
-
+                pbAPI.Visibility = ViewStates.Gone;
+                MyHelperClass.msgBoxLong("Please try again");
             }
 
         }
@@ -140,14 +141,17 @@ namespace ROMHelper {
                     MyHelperClass.interstitialAdIncrement(FragmentManager);
 
                     // Only the exact type "webview" opens inside the app. Any other value goes to
-                    // an external ACTION_VIEW intent, which throws if no app handles the link; the
-                    // outer catch does not cover this callback.
+                    // an external ACTION_VIEW intent; a link that no app handles gets a message.
                     if (myGuideList[e.Position].GUIDE_TYPE == "webview") {
                         openWeb(myGuideList[e.Position].GUIDE_LINK);
                     } else {
                         Uri uri = Uri.Parse(myGuideList[e.Position].GUIDE_LINK);
                         Intent intent = new Intent(Intent.ActionView, uri);
-                        StartActivity(intent);
+                        try {
+                            StartActivity(intent);
+                        } catch (ActivityNotFoundException) {
+                            MyHelperClass.msgBoxLong("No app can open this link");
+                        }
                     }
 
                     // The builder is disposed from inside its own button callback, after the link

@@ -290,12 +290,18 @@ namespace ROMHelper
                 {
                     MyHelperClass.interstitialAdIncrement(FragmentManager);
 
+                    // An empty box falls back to 0 or 999. Anything that is not an integer is
+                    // refused with a message, and the filter stays as it was.
+                    int level1 = 0, level2 = 999;
+                    if ((etFilterLevel1.Text != "" && !int.TryParse(etFilterLevel1.Text, out level1)) || (etFilterLevel2.Text != "" && !int.TryParse(etFilterLevel2.Text, out level2)))
+                    {
+                        MyHelperClass.msgBoxShort("Level must be a whole number");
+                        return;
+                    }
+
                     selectedName = etFilterName.Text;
-                    // An empty box falls back to 0 or 999. Anything that is not an integer makes
-                    // int.Parse throw; no catch covers this handler, so the exception is not
-                    // handled here.
-                    selectedLevel1 = etFilterLevel1.Text == "" ? 0 : int.Parse(etFilterLevel1.Text);
-                    selectedLevel2 = etFilterLevel2.Text == "" ? 999 : int.Parse(etFilterLevel2.Text);
+                    selectedLevel1 = level1;
+                    selectedLevel2 = level2;
                     // Spinner positions map straight into these lists because the adapters were
                     // built from the very same list objects.
                     selectedType = filterTypeList[spFilterType.SelectedItemPosition];
@@ -499,10 +505,10 @@ namespace ROMHelper
                 tvEffect.Text = mList[e.Position].MONSTER_CARD_EFFECT;
                 tvLocation.Text = mList[e.Position].MONSTER_LOCATION;
 
-                // "Blank" in the card image column means the monster has no card image. The icon
-                // is then given the Blank drawable, which is looked up by name through reflection,
-                // and hidden.
-                if (mList[e.Position].MONSTER_CARD_IMAGE != "Blank")
+                // "Blank" or an empty cell (which Picasso refuses) in the card image column means
+                // the monster has no card image. The icon is then given the Blank drawable, which
+                // is looked up by name through reflection, and hidden.
+                if (!string.IsNullOrWhiteSpace(mList[e.Position].MONSTER_CARD_IMAGE) && mList[e.Position].MONSTER_CARD_IMAGE != "Blank")
                 {
                     Picasso.With(Application.Context).Load(mList[e.Position].MONSTER_CARD_IMAGE).Into(ivIcon);
                     ivIcon.Visibility = ViewStates.Visible;

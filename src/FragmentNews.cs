@@ -101,9 +101,8 @@ namespace ROMHelper
         void ClientNews_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
         {
             MyHelperClass.hideProgressBar(pbLoading);
-            // The list is cleared before parsing. If parsing fails, the shared list is left empty
-            // and the adapter is not told, so the rows shown are out of step with the data until
-            // the next successful load.
+            // The list is cleared before parsing. If parsing fails, the adapter is told of the
+            // empty list and the user is asked to try again.
             if (myNewsList != null)
             {
                 myNewsList.Clear();
@@ -135,6 +134,8 @@ namespace ROMHelper
             }
             catch (Exception ex)
             {
+                myAdapter?.NotifyDataSetChanged();
+                MyHelperClass.msgBoxLong("Please try again");
             }
         }
 
@@ -164,6 +165,9 @@ namespace ROMHelper
             {
                 return;
             }
+            // The link is read when the row is tapped, so a reload while the dialog is open does
+            // not change it.
+            string url = myNewsList[e.Position].url;
 
             //open link
             try
@@ -174,7 +178,7 @@ namespace ROMHelper
                 alertDialog.SetNegativeButton("Share", delegate
                 {
                     alertDialog.Dispose();
-                    MyHelperClass.shareContent(this.Activity, myNewsList[e.Position].url);
+                    MyHelperClass.shareContent(this.Activity, url);
                 });
                 alertDialog.SetPositiveButton("Open", async delegate
                 {
@@ -186,9 +190,7 @@ namespace ROMHelper
                     // starts.
                     await MyHelperClass.waitInterstititalAdsFinished(FragmentManager);
 
-                    // e.Position is captured by the closure. It still points to the right row
-                    // unless the list reloads while the dialog is open.
-                    var uri = Android.Net.Uri.Parse(myNewsList[e.Position].url);
+                    var uri = Android.Net.Uri.Parse(url);
                     var intent = new Intent(Intent.ActionView, uri);
                     StartActivity(intent);
                 });

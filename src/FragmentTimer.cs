@@ -101,8 +101,6 @@ namespace ROMHelper
 
                 btnSave.Click += delegate (object senderItemData, EventArgs eItemData)
                 {
-                    // Only emptiness is checked; a non-numeric or out-of-range entry reaches
-                    // int.Parse below and throws.
                     if ((etTimerName.Text == "") || (etTimerTimeLeft.Text == ""))
                     {
                         MyHelperClass.msgBoxShort("Name and Time Left must not be empty");
@@ -110,7 +108,12 @@ namespace ROMHelper
                     }
 
                     string MyMessage = "Set timer alarm time to " + etTimerTimeLeft.Text + " minutes from now?";
-                    int minutes = int.Parse(etTimerTimeLeft.Text);
+                    int minutes;
+                    if (!int.TryParse(etTimerTimeLeft.Text, out minutes))
+                    {
+                        MyHelperClass.msgBoxShort("Time Left must be a whole number of minutes");
+                        return;
+                    }
                     try
                     {
                         AlertDialog.Builder alertDialog = new AlertDialog.Builder(Activity);
@@ -224,7 +227,12 @@ namespace ROMHelper
                     }
 
                     string MyMessage = "Change the timer alarm time to " + etTimerTimeLeft.Text + " minutes from now?";
-                    int minutes = int.Parse(etTimerTimeLeft.Text);
+                    int minutes;
+                    if (!int.TryParse(etTimerTimeLeft.Text, out minutes))
+                    {
+                        MyHelperClass.msgBoxShort("Time Left must be a whole number of minutes");
+                        return;
+                    }
                     try
                     {
                         AlertDialog.Builder alertDialog = new AlertDialog.Builder(Activity);

@@ -11,6 +11,7 @@ using Android.Widget;
 using Android.OS;
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;
+using Toolbar = Android.Support.V7.Widget.Toolbar;
 using Android.Support.V4.View;
 using Android.Support.V4.Widget;
 using Android.Content.Res;
@@ -48,7 +49,8 @@ namespace ROMHelper
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
-            base.OnCreate(savedInstanceState);
+            // The pages are made again below, so the saved fragments are not restored beside them.
+            base.OnCreate(null);
 
             // Set our view from the "main" layout resource
             SetContentView(Resource.Layout.Main);

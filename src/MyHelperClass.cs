@@ -176,8 +176,11 @@ namespace ROMHelper
             Android.Views.InputMethods.InputMethodManager inputMethodManager =
                 (Android.Views.InputMethods.InputMethodManager)Application.Context.GetSystemService(Android.Content
                     .Context.InputMethodService);
-            // CurrentFocus is null when no view has focus, so this throws in that case.
-            inputMethodManager.HideSoftInputFromWindow(act.CurrentFocus.WindowToken, 0);
+            // CurrentFocus is null when no view has focus; then no keyboard is open to hide.
+            if (act.CurrentFocus != null)
+            {
+                inputMethodManager.HideSoftInputFromWindow(act.CurrentFocus.WindowToken, 0);
+            }
         }
 
         /// <summary>

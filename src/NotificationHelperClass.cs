@@ -31,6 +31,19 @@ namespace ROMHelper
                     .SetAutoCancel(true);
                 notificationManager = appContext.GetSystemService(Android.Content.Context.NotificationService) as
                     NotificationManager;
+                // API 26 and above show no notification without a channel. The cached builder
+                // keeps it, so showNotificationRunActivity can reuse the builder. The channel is
+                // made as there, since the first creation fixes its settings.
+                if ((int) Build.VERSION.SdkInt >= 26)
+                {
+                    var channel = new NotificationChannel(appContext.PackageName, "ROMHelper Urgent", NotificationImportance.High);
+                    channel.EnableVibration(true);
+                    channel.EnableLights(true);
+                    channel.LockscreenVisibility = NotificationVisibility.Public;
+                    channel.SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification), new AudioAttributes.Builder().SetUsage(AudioUsageKind.Notification).Build());
+                    notificationManager.CreateNotificationChannel(channel);
+                    builder.SetChannelId(appContext.PackageName);
+                }
             }
             else
             {

@@ -48,7 +48,9 @@ namespace ROMHelper.Tests
         public void EmptyFieldsTakeZeroAndOne()
         {
             using var phone = Calculator();
-            var screen = phone.Do("type etBaseLevelTarget 3", "tap createTopic_submitBtn", "screen");
+            // No field has focus yet.
+            Assert.Contains("title: Result", phone.Do("tap createTopic_submitBtn", "screen"));
+            var screen = phone.Do("button OK", "type etBaseLevelTarget 3", "tap createTopic_submitBtn", "screen");
             Assert.Contains("etBaseLevel EditText: \"0\"", screen);
             Assert.Contains("etJobLevel EditText: \"0\"", screen);
             Assert.Contains("etJobLevelTarget EditText: \"1\"", screen);

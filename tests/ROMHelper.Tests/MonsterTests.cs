@@ -58,6 +58,8 @@ namespace ROMHelper.Tests
             Assert.Contains("mFilterEtLevel1 EditText: \"10\"", screen);
             Assert.Contains("mFilterSpSize Spinner: All, Small, [Medium], Large", screen);
             Assert.Contains("mFilterSpSortBy2 Spinner: Ascending, [Descending]", screen);
+            Assert.Contains("toast: Level must be a whole number", phone.Do("type mFilterEtLevel2 99999999999", "tap mBtnFilter"));
+            Assert.Contains("mFilterEtLevel2 EditText: \"99999999999\"", phone.Do("screen"));
         }
 
         [Fact]

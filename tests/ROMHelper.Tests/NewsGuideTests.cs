@@ -36,12 +36,17 @@ namespace ROMHelper.Tests
         }
 
         [Fact]
-        public void EmptySheetShowsWhoopsAndOfflineLoadsNothing()
+        public void EmptySheetShowsWhoopsFailedLoadAsksAgainAndOfflineLoadsNothing()
         {
-            using (var server = new TestServer(data => File.WriteAllText(Path.Combine(data, "sheets", "YOUR_NEWS_SHEET_ID", "News_SEA.csv"), "news_date,news_title,news_link\n")))
+            using (var server = new TestServer(data =>
+            {
+                File.WriteAllText(Path.Combine(data, "sheets", "YOUR_NEWS_SHEET_ID", "News_SEA.csv"), "news_date,news_title,news_link\n");
+                File.Delete(Path.Combine(data, "sheets", "YOUR_NEWS_SHEET_ID", "News_Global.csv"));
+            }))
             using (var phone = Phone.Ready(server: server))
             {
                 Assert.Contains("title: Whoops!", phone.Do("screen"));
+                Assert.Contains("toast: Please try again", phone.Do("button OK", "tap mNewsBtnGlobal", "wait"));
             }
             using (var phone = Phone.Ready())
             {
@@ -74,6 +79,16 @@ namespace ROMHelper.Tests
             Assert.Contains("myList ListView: 3 row(s)", screen);
             Assert.Contains("[2] Cooking Recipes", screen);
             Assert.Contains("browser: https://www.sampleapp.example/cards", phone.Do("item myList 1", "button Open"));
+        }
+
+        [Fact]
+        public void GuideLinkThatNoAppOpensGetsAMessage()
+        {
+            using var server = new TestServer(data => File.WriteAllText(Path.Combine(data, "sheets", "YOUR_GUIDES_SHEET_ID", "Guides.csv"),
+                "guide_name,guide_link,guide_description,guide_type\nCard Album Tips,sampleapp://cards,Cards,external\n"));
+            using var phone = Phone.Ready(server: server);
+            Assert.Contains("toast: No app can open this link", phone.Do("item drawerlistLeft 5", "wait", "item myList 0", "button Open"));
+            Assert.Contains("myList ListView: 1 row(s)", phone.Do("screen"));
         }
     }
 }

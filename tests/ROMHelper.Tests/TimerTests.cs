@@ -45,6 +45,7 @@ namespace ROMHelper.Tests
             phone.Do("item drawerlistLeft 3", "tap btnAddNewTimer");
             Assert.Contains("toast: Name and Time Left must not be empty", phone.Do("type etTimerTimeLeft 5", "tap btnSave"));
             Assert.Contains("toast: Name and Time Left must not be empty", phone.Do("type etTimerTimeLeft", "type etTimerName Boss", "tap btnSave"));
+            Assert.Contains("toast: Time Left must be a whole number of minutes", phone.Do("type etTimerTimeLeft 1.5", "tap btnSave"));
             Assert.Contains("0 alarm(s)", phone.Do("alarms"));
         }
 
@@ -73,6 +74,7 @@ namespace ROMHelper.Tests
             Assert.Contains("etTimerChannel EditText: \"Ch 1\"", screen);
             Assert.Contains("etTimerTimeLeft EditText: \"40\"", screen);
 
+            Assert.Contains("toast: Time Left must be a whole number of minutes", phone.Do("type etTimerTimeLeft 99999999999", "tap btnSave"));
             Assert.Contains("toast: Timer changed", phone.Do("type etTimerTimeLeft 90", "tap btnSave", "button Change Timer"));
             Assert.Matches("\\[0\\] MVP [\\s\\S]*\\[1\\] Boss .*\\(90 minutes left\\)", phone.Do("screen"));
             var alarm = Regex.Match(phone.Do("alarms"), "alarm 11 AlarmReceiver at (.*)");
