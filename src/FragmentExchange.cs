@@ -275,10 +275,10 @@ namespace ROMHelper
 
                     // Items are matched by name, so if two results share a name, the points of
                     // both are added to the same chart.
-                    foreach (ExchangeAPIClass bValue in savedMRootExchange)
+                    foreach (ExchangeAPIClass exchange in savedMRootExchange)
                     {
 
-                        if (bValue.name == myExchangeList[e.Position].EXCHANGE_NAME)
+                        if (exchange.name == myExchangeList[e.Position].EXCHANGE_NAME)
                         {
                             string lineColor = "#986400";
 
@@ -286,7 +286,7 @@ namespace ROMHelper
                             {
                                 //SEA
                                 int startCtrSEA = 7;
-                                int dataCountSEA = bValue.sea.month.data.Count;
+                                int dataCountSEA = exchange.sea.month.data.Count;
                                 if (dataCountSEA < startCtrSEA)
                                 {
                                     startCtrSEA = dataCountSEA;
@@ -313,7 +313,7 @@ namespace ROMHelper
 
                                 //Global
                                 int startCtrGlobal = 7;
-                                int dataCountGlobal = bValue.global.month.data.Count;
+                                int dataCountGlobal = exchange.global.month.data.Count;
                                 if (dataCountGlobal < startCtrGlobal)
                                 {
                                     startCtrGlobal = dataCountGlobal;
@@ -332,11 +332,11 @@ namespace ROMHelper
                                 int labelGapGlobal = (int)System.Math.Floor(gapGlobal);
                                 int currentCtrGlobal = 0;
 
-                                foreach (var item in bValue.sea.month.data)
+                                foreach (var item in exchange.sea.month.data)
                                 {
                                     // The 30-day window is counted back from that region's
                                     // latest_time, not from the current time.
-                                    if (item.time > bValue.sea.latest_time.AddDays(-30))
+                                    if (item.time > exchange.sea.latest_time.AddDays(-30))
                                     {
                                         if (currentCtrSEA == 0)
                                         {
@@ -356,9 +356,9 @@ namespace ROMHelper
                                     }
                                 }
 
-                                foreach (var item in bValue.global.month.data)
+                                foreach (var item in exchange.global.month.data)
                                 {
-                                    if (item.time > bValue.global.latest_time.AddDays(-30))
+                                    if (item.time > exchange.global.latest_time.AddDays(-30))
                                     {
                                         if (currentCtrGlobal == 0)
                                         {
@@ -383,9 +383,9 @@ namespace ROMHelper
                             // month history.
                             if (chosenTime == "Week")
                             {
-                                foreach (var item in bValue.sea.month.data)
+                                foreach (var item in exchange.sea.month.data)
                                 {
-                                    if (item.time > bValue.sea.latest_time.AddDays(-7))
+                                    if (item.time > exchange.sea.latest_time.AddDays(-7))
                                     {
                                         yAxisSEA.Add(new Entry((float)item.price)
                                         {
@@ -396,9 +396,9 @@ namespace ROMHelper
                                     }
                                 }
 
-                                foreach (var item in bValue.global.month.data)
+                                foreach (var item in exchange.global.month.data)
                                 {
-                                    if (item.time > bValue.global.latest_time.AddDays(-7))
+                                    if (item.time > exchange.global.latest_time.AddDays(-7))
                                     {
                                         yAxisGlobal.Add(new Entry((float)item.price)
                                         {

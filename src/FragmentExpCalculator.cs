@@ -250,15 +250,15 @@ namespace ROMHelper {
         /// </summary>
         private List<string> getClassType() {
 
-            List<string> stack = new List<string>();
+            List<string> classTypeList = new List<string>();
 
-            stack.Add("1 - Novice");
-            stack.Add("2 - E.g. Swordman");
-            stack.Add("3 - E.g. Knight");
-            stack.Add("4 - E.g. Lord Knight");
-            stack.Add("5 - E.g. Rune Knight");
+            classTypeList.Add("1 - Novice");
+            classTypeList.Add("2 - E.g. Swordman");
+            classTypeList.Add("3 - E.g. Knight");
+            classTypeList.Add("4 - E.g. Lord Knight");
+            classTypeList.Add("5 - E.g. Rune Knight");
 
-            return stack;
+            return classTypeList;
 
         }
 

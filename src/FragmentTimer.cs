@@ -354,9 +354,9 @@ namespace ROMHelper
                     TIMER_TIMETRIGGER = dateVal
                 });
 
-            string bookmarkString = JsonConvert.SerializeObject(myTimerList);
+            string timerListString = JsonConvert.SerializeObject(myTimerList);
             var prefEditor = prefs.Edit();
-            prefEditor.PutString("TimerList", bookmarkString);
+            prefEditor.PutString("TimerList", timerListString);
             // Commit writes synchronously, so loadTimerList below reads the new data.
             prefEditor.Commit();
 
@@ -368,10 +368,10 @@ namespace ROMHelper
         private void reSaveDateTimeSharedPref()
         {
             var prefs = Application.Context.GetSharedPreferences("MyTimer", FileCreationMode.Private);
-            string bookmarkString = JsonConvert.SerializeObject(myTimerList);
+            string timerListString = JsonConvert.SerializeObject(myTimerList);
 
             var prefEditor = prefs.Edit();
-            prefEditor.PutString("TimerList", bookmarkString);
+            prefEditor.PutString("TimerList", timerListString);
             prefEditor.Commit();
 
             loadTimerList();

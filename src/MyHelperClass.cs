@@ -245,12 +245,12 @@ namespace ROMHelper
                             // catch below swallows that, so a failed fetch leaves askUpdate true
                             // and the check runs again next time.
                             var html = System.Text.Encoding.UTF8.GetString(e.Result);
-                            sheetToJSONClass dsrTemporary =
+                            sheetToJSONClass sheetJSON =
                                 Newtonsoft.Json.JsonConvert.DeserializeObject<sheetToJSONClass>(html);
 
                             // One dialog per newer row, so several newer rows stack several
                             // dialogs.
-                            foreach (var row in dsrTemporary.rows)
+                            foreach (var row in sheetJSON.rows)
                             {
                                 if (MyHelperClass.curVerNumber < row.version_number)
                                 {
@@ -353,10 +353,10 @@ namespace ROMHelper
                         try
                         {
                             var html = System.Text.Encoding.UTF8.GetString(e.Result);
-                            sheetToJSONClass dsrTemporary =
+                            sheetToJSONClass sheetJSON =
                                 Newtonsoft.Json.JsonConvert.DeserializeObject<sheetToJSONClass>(html);
 
-                            foreach (Row row in dsrTemporary.rows)
+                            foreach (Row row in sheetJSON.rows)
                             {
                                 bool versionCheck = false;
                                 // A message_version_num of 0 means the message is for every

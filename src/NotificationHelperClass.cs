@@ -151,10 +151,10 @@ namespace ROMHelper
 
             // Seconds from year 1 to 1970-01-01, used to shift the UTC ticks to Unix epoch
             // milliseconds as AlarmManager expects for RTC alarms.
-            double unixTimestampMilliDouble = (new System.DateTime(1970, 1, 1) - System.DateTime.MinValue).TotalSeconds;
+            double unixEpochSeconds = (new System.DateTime(1970, 1, 1) - System.DateTime.MinValue).TotalSeconds;
 
             long unixTimestampMilliSec =
-                (long) (convertedTime.AddSeconds(-unixTimestampMilliDouble).Ticks / System.TimeSpan.TicksPerMillisecond);
+                (long) (convertedTime.AddSeconds(-unixEpochSeconds).Ticks / System.TimeSpan.TicksPerMillisecond);
             mAlarmManager.Set(AlarmType.RtcWakeup, unixTimestampMilliSec, pendingIntent);
         }
 
