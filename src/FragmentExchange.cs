@@ -137,8 +137,8 @@ namespace ROMHelper
                 foreach (ExchangeAPIClass exchange in mRootExchange)
                 {
                     //SEA
-                    System.String name = exchange.name;
-                    System.String image = "Blank";
+                    string name = exchange.name;
+                    string image = "Blank";
                     try
                     {
                         image = exchange.image.ToString();
@@ -148,13 +148,13 @@ namespace ROMHelper
                     }
 
 
-                    System.Int32 sea_latest = exchange.sea.latest;
-                    System.DateTime sea_latest_time = exchange.sea.latest_time;
+                    int sea_latest = exchange.sea.latest;
+                    DateTime sea_latest_time = exchange.sea.latest_time;
 
                     // The snap flag is tried from week, month and all history in turn; each later
                     // list that has a last element overrides the earlier one, and a missing or
                     // empty list is skipped.
-                    System.Boolean sea_snap = false;
+                    bool sea_snap = false;
                     try
                     {
                         sea_snap = exchange.sea.week.data[exchange.sea.week.data.Count - 1].snap;
@@ -181,14 +181,14 @@ namespace ROMHelper
                     }
 
                     // The month change is the one shown in the list as the price change.
-                    System.Double sea_change = exchange.sea.month.change;
+                    double sea_change = exchange.sea.month.change;
 
 
                     //Global
-                    System.Int32 global_latest = exchange.global.latest;
-                    System.DateTime global_latest_time = exchange.global.latest_time;
+                    int global_latest = exchange.global.latest;
+                    DateTime global_latest_time = exchange.global.latest_time;
 
-                    System.Boolean global_snap = false;
+                    bool global_snap = false;
                     try
                     {
                         global_snap = exchange.global.week.data[exchange.global.week.data.Count - 1].snap;
@@ -214,7 +214,7 @@ namespace ROMHelper
 
                     }
 
-                    System.Double global_change = exchange.global.month.change;
+                    double global_change = exchange.global.month.change;
 
                     myExchangeList.Add(new ExchangeClass {
                         EXCHANGE_NAME = name,
@@ -298,7 +298,7 @@ namespace ROMHelper
                                 decimal gapSEA;
                                 try
                                 {
-                                    gapSEA = (decimal)dataCountSEA / (decimal)startCtrSEA;
+                                    gapSEA = (decimal)dataCountSEA / startCtrSEA;
                                 }
                                 catch (System.Exception)
                                 {
@@ -322,7 +322,7 @@ namespace ROMHelper
                                 decimal gapGlobal;
                                 try
                                 {
-                                    gapGlobal = (decimal)dataCountGlobal / (decimal)startCtrGlobal;
+                                    gapGlobal = (decimal)dataCountGlobal / startCtrGlobal;
                                 }
                                 catch (System.Exception)
                                 {
@@ -340,7 +340,7 @@ namespace ROMHelper
                                     {
                                         if (currentCtrSEA == 0)
                                         {
-                                            yAxisSEA.Add(new Entry((float)item.price)
+                                            yAxisSEA.Add(new Entry(item.price)
                                             {
                                                 Color = SKColor.Parse(lineColor),
                                                 Label = item.time.ToString("MMM d"),
@@ -362,7 +362,7 @@ namespace ROMHelper
                                     {
                                         if (currentCtrGlobal == 0)
                                         {
-                                            yAxisGlobal.Add(new Entry((float)item.price)
+                                            yAxisGlobal.Add(new Entry(item.price)
                                             {
                                                 Color = SKColor.Parse(lineColor),
                                                 Label = item.time.ToString("MMM d"),
@@ -387,7 +387,7 @@ namespace ROMHelper
                                 {
                                     if (item.time > exchange.sea.latest_time.AddDays(-7))
                                     {
-                                        yAxisSEA.Add(new Entry((float)item.price)
+                                        yAxisSEA.Add(new Entry(item.price)
                                         {
                                             Color = SKColor.Parse(lineColor),
                                             Label = item.time.ToString("MMM d"),
@@ -400,7 +400,7 @@ namespace ROMHelper
                                 {
                                     if (item.time > exchange.global.latest_time.AddDays(-7))
                                     {
-                                        yAxisGlobal.Add(new Entry((float)item.price)
+                                        yAxisGlobal.Add(new Entry(item.price)
                                         {
                                             Color = SKColor.Parse(lineColor),
                                             Label = item.time.ToString("MMM d"),

@@ -189,14 +189,12 @@ namespace ROMHelper
         /// </summary>
         public static string moneyFormator(int num)
         {
-            string myString = string.Format("{0:N0}", num);
-            return myString;
+            return string.Format("{0:N0}", num);
         }
 
         public static string moneyFormatorLong(long num)
         {
-            string myString = string.Format("{0:N0}", num);
-            return myString;
+            return string.Format("{0:N0}", num);
         }
 
         /// <summary>

@@ -58,9 +58,8 @@ namespace ROMHelper
         }
 
         public static void showNotificationRunActivity(Android.Content.Context appContext, int notificationID,
-            string Title, string Message, Android.Content.Intent mIntent)
+            string Title, string Message, Android.Content.Intent intent)
         {
-            Intent intent = mIntent;
             // The request code is the notification ID, so each ID gets its own pending intent;
             // OneShot makes it usable only once.
             PendingIntent pendingIntent = PendingIntent.GetActivity(appContext, notificationID, intent,
@@ -143,18 +142,16 @@ namespace ROMHelper
 
             AlarmManager mAlarmManager = (AlarmManager) appContext.GetSystemService(Context.AlarmService);
 
-            System.DateTime gmt0 = dateTime;
-
             // A Local or Unspecified dateTime is treated as device local time; a Utc value passes
             // through unchanged.
-            System.DateTime convertedTime = System.TimeZoneInfo.ConvertTimeToUtc(gmt0);
+            System.DateTime convertedTime = System.TimeZoneInfo.ConvertTimeToUtc(dateTime);
 
             // Seconds from year 1 to 1970-01-01, used to shift the UTC ticks to Unix epoch
             // milliseconds as AlarmManager expects for RTC alarms.
             double unixEpochSeconds = (new System.DateTime(1970, 1, 1) - System.DateTime.MinValue).TotalSeconds;
 
             long unixTimestampMilliSec =
-                (long) (convertedTime.AddSeconds(-unixEpochSeconds).Ticks / System.TimeSpan.TicksPerMillisecond);
+                convertedTime.AddSeconds(-unixEpochSeconds).Ticks / System.TimeSpan.TicksPerMillisecond;
             mAlarmManager.Set(AlarmType.RtcWakeup, unixTimestampMilliSec, pendingIntent);
         }
 
