@@ -685,7 +685,7 @@ namespace ROMHelper
             }
 
             // Fallback limit used when no ad fragment is attached.
-            return 5;
+            return FragmentAdMob.maxInterstitialAdCtr;
         }
 
         public static int getInterstitialAdCtr(Android.App.FragmentManager fm)
